@@ -39,5 +39,14 @@ namespace My {
                 return ((string)(this["awsSecretKeyDev"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.sensorhub.example/")]
+        public string SensorHubHost {
+            get {
+                return ((string)(this["SensorHubHost"]));
+            }
+        }
     }
 }

@@ -27,7 +27,7 @@ namespace WelraLix.MachineConnect.BUS
             //http://www.codeguru.com/columns/dotnet/making-post-requests-to-asp.net-applications-using-.net.html
             //http://msdn.microsoft.com/en-us/library/debx8sh9.aspx#Y2399
 
-            WebRequest request = WebRequest.Create("https://api.sensorhub.example/sensor/acc");
+            WebRequest request = WebRequest.Create(My.Settings.Default.SensorHubHost + "sensor/acc");
             request.Headers.Add("x-api-key", apikey);
 
             // ASCII encoding turns every non-ASCII character into '?'.
@@ -55,7 +55,7 @@ namespace WelraLix.MachineConnect.BUS
             //http://www.codeguru.com/columns/dotnet/making-post-requests-to-asp.net-applications-using-.net.html
             //http://msdn.microsoft.com/en-us/library/debx8sh9.aspx#Y2399
 
-            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create("https://api.sensorhub.example/env/acc/user/details?un=" + username);
+            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(My.Settings.Default.SensorHubHost + "env/acc/user/details?un=" + username);
             request.Headers.Add("Authorization", token);
             request.Headers.Add("Accept-Language", "en-US,en;q=0.8");
             request.Accept = "*/*";
