@@ -9,7 +9,7 @@ namespace WelraLix.Exceptions
         /// </summary>
         public static bool IsWelraLixException(this Exception ex)
         {
-            return ex.GetType() == typeof(WelraLixException) || ex.GetType().IsAssignableFrom(typeof(WelraLixException)) ||
+            return ex.GetType() == typeof(WelraLixException) || typeof(WelraLixException).IsAssignableFrom(ex.GetType()) ||
                 ex.GetType().IsSubclassOf(typeof(WelraLixException));
         }
     }
