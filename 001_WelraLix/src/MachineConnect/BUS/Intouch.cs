@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using WelraLix.Core;
 using Microsoft.VisualBasic;
 
@@ -53,21 +54,18 @@ namespace WelraLix.MachineConnect.BUS
             else
             {
             xHandle = LegacyTypeConverter.ToInt32(PtaccModule.PtAccActivate(LegacyTypeConverter.ToInt32(iHandle), TagName));
-            // The value read is kept only in a local; the caller always gets zero whatever the tag
-            // holds.
             containerId = LegacyTypeConverter.ToInt32(PtaccModule.PtAccReadI(LegacyTypeConverter.ToInt32(iHandle), LegacyTypeConverter.ToInt32(xHandle)));
             // Shutdown runs only on the success path because only then does a session exist to
             // close.
             iAck = LegacyTypeConverter.ToInt32(PtaccModule.PtAccShutdown(iHandle));
             }
 
-            //Whether error or not, just return zero
-            return 0;
+            // Zero when no session was opened
+            return containerId;
         }
 
         /// <summary>
-        /// Returns zero in every case, like ReadInteger; the discrete value read is not passed
-        /// back.
+        /// Returns the discrete value read, or zero when no session opens, like ReadInteger.
         /// </summary>
         public int ReadDiscrete(string TagName)
         {
@@ -94,12 +92,12 @@ namespace WelraLix.MachineConnect.BUS
                 iAck = LegacyTypeConverter.ToInt32(PtaccModule.PtAccShutdown(iHandle));
             }
 
-            //Whether error or not, just return zero
-            return 0;
+            // Zero when no session was opened
+            return containerId;
         }
 
         /// <summary>
-        /// Returns 0F in every case; the real value from PtAccReadR stays in a local.
+        /// Returns the value from PtAccReadR, or 0F when no session opens.
         /// </summary>
         public float ReadFloat(string TagName)
         {
@@ -124,11 +122,11 @@ namespace WelraLix.MachineConnect.BUS
                 iAck = LegacyTypeConverter.ToInt32(PtaccModule.PtAccShutdown(iHandle));
             }
 
-            return 0F;
+            return containerId;
         }
 
         /// <summary>
-        /// Returns 0D in every case; the double from PtAccReadA is not passed back.
+        /// Returns the double from PtAccReadA, or 0D when no session opens.
         /// </summary>
         public double ReadDIF(string TagName)
         {
@@ -156,19 +154,19 @@ namespace WelraLix.MachineConnect.BUS
                 iAck = LegacyTypeConverter.ToInt32(PtaccModule.PtAccShutdown(iHandle));
             }
 
-            return 0D;
+            return containerId;
         }
 
         /// <summary>
-        /// Returns null in every case, including when the session fails to open.
+        /// Returns the text read, trimmed, or null when the session fails to open.
         /// </summary>
         public string ReadString(string strTagName, int intStringLength)
         {
             int iHandle = 0;
             int xHandle = 0;
-            // The buffer is pre-filled with intStringLength spaces so the native read has room for
-            // that many characters; a negative length makes Strings.Space throw.
-            string strData = Strings.Space(intStringLength);
+            // The buffer has room for intStringLength characters; a negative length throws.
+            StringBuilder strData = new StringBuilder(intStringLength);
+            string result = null;
             short nIndex = 0;
             int iAck = 0;
 
@@ -183,13 +181,11 @@ namespace WelraLix.MachineConnect.BUS
             {
                 xHandle = LegacyTypeConverter.ToInt32(PtaccModule.PtAccActivate(iHandle, strTagName));
                 Convert.ToString(PtaccModule.PtAccReadM(iHandle, xHandle, strData, intStringLength));
-                // Trim returns a new string and its result is discarded, so strData itself is not
-                // changed.
-                strData.Trim();
+                result = strData.ToString().Trim();
                 iAck = LegacyTypeConverter.ToInt32(PtaccModule.PtAccShutdown(iHandle));
             }
 
-            return null;
+            return result;
         }
 
 

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace WelraLix.MachineConnect.BUS
 {
@@ -84,10 +85,10 @@ namespace WelraLix.MachineConnect.BUS
         public static extern double PtAccReadA(int accid, int hPt);
 
         /// <summary>
-        /// nMax must not exceed the length of the buffer string passed in nm.
+        /// nMax must not exceed the capacity of the buffer passed in nm.
         /// </summary>
         [DllImport("ptacc.dll", CharSet = CharSet.Ansi, SetLastError = true, ExactSpelling = true)]
-        public static extern int PtAccReadM(int accid, int hPt, string nm, int nMax);
+        public static extern int PtAccReadM(int accid, int hPt, StringBuilder nm, int nMax);
 
         /// <summary>
         /// Discrete writes take a 16-bit value, unlike integer writes, which take 32 bits.
