@@ -489,6 +489,7 @@ namespace WelraLix.MachineConnect
                                 if (webex.Response != null)
                                 {
                                     HttpStatusCode statusCode = ((HttpWebResponse)webex.Response).StatusCode;
+                                    webex.Response.Close();
                                     switch (statusCode)
                                     {
                                         case HttpStatusCode.Forbidden:
@@ -597,6 +598,7 @@ namespace WelraLix.MachineConnect
                     try
                     {
                         response = (HttpWebResponse)authzRequest.GetResponse();
+                        response.Close();
                     }
                     catch (WebException webex)
                     {
@@ -620,6 +622,7 @@ namespace WelraLix.MachineConnect
                                     if (webex.Response != null)
                                     {
                                         HttpStatusCode statusCode = ((HttpWebResponse)webex.Response).StatusCode;
+                                        webex.Response.Close();
                                         switch (statusCode)
                                         {
                                             case HttpStatusCode.Forbidden:
@@ -929,6 +932,7 @@ namespace WelraLix.MachineConnect
                             if (webex.Response != null)
                             {
                                 HttpStatusCode statusCode = ((HttpWebResponse)webex.Response).StatusCode;
+                                webex.Response.Close();
                                 switch (statusCode)
                                 {
                                     case HttpStatusCode.Forbidden:
@@ -2097,6 +2101,7 @@ namespace WelraLix.MachineConnect
                             if (webex.Response != null)
                             {
                                 HttpStatusCode statusCode = ((HttpWebResponse)webex.Response).StatusCode;
+                                webex.Response.Close();
                                 switch (statusCode)
                                 {
                                     case HttpStatusCode.Forbidden:

@@ -43,6 +43,7 @@ namespace WelraLix.MachineConnect.BUS
 
             WebResponse response = request.GetResponse();
             string res = new StreamReader(response.GetResponseStream()).ReadToEnd();
+            response.Close();
             return res;
         }
 
@@ -65,6 +66,7 @@ namespace WelraLix.MachineConnect.BUS
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             StreamReader sr = new StreamReader(response.GetResponseStream());
             string res = sr.ReadToEnd();
+            response.Close();
             return res;
         }
 
