@@ -1160,7 +1160,7 @@ namespace WelraLix.MachineConnect
 
                 if (_workflowList != null && _workflowList.Count > 0)
                 {
-                    foreach (MachineConnectedWorkflow workflow in _workflowList)
+                    foreach (MachineConnectedWorkflow workflow in _workflowList.ToList())
                     {
                         if (!(string.IsNullOrWhiteSpace(workflow.ScheduledCalendarUnit)))
                         {
