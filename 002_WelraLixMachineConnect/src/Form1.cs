@@ -1152,7 +1152,7 @@ namespace WelraLix.MachineConnect
             {
                 if (_apiIsAccessible)
                 {
-                    if (_overrideCaptureRules || (System.DateTime.UtcNow - My.Settings.Default.LastWorkflowReportFiledUTC).Minutes >= 120)
+                    if (_overrideCaptureRules || (System.DateTime.UtcNow - My.Settings.Default.LastWorkflowReportFiledUTC).TotalMinutes >= 120)
                     {
                         GetWorkflowReportDefinitions(false);
                     }
@@ -1690,7 +1690,7 @@ namespace WelraLix.MachineConnect
                                     if (dictionary.Rows.Count > 3)
                                     {
                                         report.BatchId = batchGuid;
-                                        if (rowCount == dictionary.Rows.Count - 1)
+                                        if (rowCount == dictionary.Rows.Count)
                                         {
                                             report.BatchLastEntry = true;
                                         }
