@@ -32,9 +32,12 @@ namespace WelraLix.Tests
                 File.Copy(file, Path.Combine(ApiData, Path.GetFileName(file)));
             StartApi();
 
-            // Mono maps the code's C:\temp\... paths to these folders below the current folder.
-            foreach (string dir in new[] { "C:/temp/csv-processed", "C:/temp/csv-un-processed", "C:/temp/csv-error", "c:/temp/csv-processed", "c:/temp/csv-un-processed" })
+            // Mono maps the code's C:\temp\... paths to these folders below the current folder, here the program's.
+            Environment.CurrentDirectory = AppPath;
+            foreach (string dir in new[] { "C:/temp/csv-processed", "C:/temp/csv-un-processed", "C:/temp/csv-error" })
                 Directory.CreateDirectory(dir);
+            if (!Directory.Exists("c:"))
+                System.Diagnostics.Process.Start("ln", "-s C: c:").WaitForExit();
 
             var ui = new Thread(() => { foreach (Action action in _work.GetConsumingEnumerable()) action(); }) { IsBackground = true };
             ui.SetApartmentState(ApartmentState.STA);
@@ -70,12 +73,14 @@ namespace WelraLix.Tests
         public void OnUi(Action action) => OnUi(() => { action(); return true; });
 
         /// <summary>Clears what earlier tests left beside the program, saves the settings and shows a new Form1.</summary>
-        public Form1 Open(string username, string password, int assetId)
+        public Form1 Open(string username, string password, int assetId, string savedWorkflows = null)
         {
             foreach (string dir in new[] { "reports", "bigdatareports", "audits", "outbox" })
                 if (Directory.Exists(Path.Combine(AppPath, dir)))
                     Directory.Delete(Path.Combine(AppPath, dir), true);
             File.Delete(Path.Combine(AppPath, "workflows.json"));
+            if (savedWorkflows != null)
+                File.WriteAllText(Path.Combine(AppPath, "workflows.json"), savedWorkflows);
             File.Delete(Path.Combine(AppPath, "healthlog.json"));
             Devices.Write("10-0-0-5", "N7:0=17", "F8:1=3.25");
 
