@@ -375,9 +375,11 @@ namespace WelraLix.Tests
             _program.OnUi(() =>
             {
                 opened.Dispose();
-                // Xvfb has no window manager to minimise a shown window, so this one is minimised before it is shown.
+                // Xvfb has no window manager to minimise a shown window, so this one is minimised before it is shown;
+                // silent mode, as Mono's balloon tip outlives a message loop that never runs here.
                 var form = new Form1 { WindowState = FormWindowState.Minimized };
                 form.NotifyIcon1.Visible = false;
+                Settings.Default.SilentModeFlag = true;
                 form.Form1_Resize(form, EventArgs.Empty);
                 Assert.False(form.Visible);
                 Assert.True(form.NotifyIcon1.Visible);
