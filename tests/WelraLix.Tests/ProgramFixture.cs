@@ -121,6 +121,7 @@ namespace WelraLix.Tests
         {
             Api.Stop();
             _work.CompleteAdding();
+            Directory.Delete(ApiData, true);
         }
     }
 }

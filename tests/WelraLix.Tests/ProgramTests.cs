@@ -63,6 +63,7 @@ namespace WelraLix.Tests
             string launch = Directory.GetFiles(Path.Combine(dir, "audits")).Select(File.ReadAllText).Single(a => a.Contains("application was launched"));
             Assert.Contains("\"AssetID\": 1001", launch);
             Assert.True(File.Exists(Path.Combine(dir, "healthlog.json")));
+            Directory.Delete(dir, true);
         }
 
         [Fact]
