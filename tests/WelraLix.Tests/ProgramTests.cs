@@ -73,7 +73,7 @@ namespace WelraLix.Tests
             _program.OnUi(() =>
             {
                 Assert.Contains("a valid username and password must be specified", ProgramFixture.Log(form)[0]);
-                Assert.Equal(Color(form, 0), System.Drawing.Color.Red);
+                Assert.Equal(System.Drawing.Color.Red, Color(form, 0));
                 form.txtUsername.Text = "operator";
                 form.txtPassword.Text = "secret";
                 Assert.Contains("a valid asset id must be specified", ProgramFixture.Log(form)[0]);
