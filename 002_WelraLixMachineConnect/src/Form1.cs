@@ -1165,8 +1165,8 @@ namespace WelraLix.MachineConnect
                         if (!(string.IsNullOrWhiteSpace(workflow.ScheduledCalendarUnit)))
                         {
                             // handling the scenario where the configured capture is occuring at the field level and not at the workflow level
-                            // we search for the keys containing the vertical char
-                            if (workflow.WorkflowFields.Any(wff => !String.IsNullOrWhiteSpace(wff.Key) && wff.Key.Contains("|") && wff.Key.Split('|').Length >= 2))
+                            // we search for the keys containing the vertical char; Wonderware keys (tag|TYPE) hold one too but are read at the workflow level
+                            if (!string.Equals(workflow.InterfaceType, "WONDERWARE", StringComparison.OrdinalIgnoreCase) && workflow.WorkflowFields.Any(wff => !String.IsNullOrWhiteSpace(wff.Key) && wff.Key.Contains("|") && wff.Key.Split('|').Length >= 2))
                             {
                                 try
                                 {

@@ -197,6 +197,36 @@ namespace WelraLix.Tests
         }
 
         [Fact]
+        public void WonderwareWorkflowIsCapturedAtTheWorkflowLevel()
+        {
+            string workflowsFile = Path.Combine(_program.ApiData, "workflows.json");
+            string workflows = File.ReadAllText(workflowsFile);
+            JArray withWonderware = JArray.Parse(workflows);
+            withWonderware.Add(JObject.Parse(@"{ ""InterfaceType"": ""WONDERWARE"", ""AssetId"": 1002, ""WorkflowId"": 4, ""WorkflowTitle"": ""Mixer"", ""InterfaceParameters"": {},
+                ""WorkflowFields"": [ { ""ID"": 41, ""Key"": ""Level|INT"" }, { ""ID"": 42, ""Key"": ""Flow|FLT"" }, { ""ID"": 43, ""Key"": ""Name|STR_10"" }, { ""ID"": 44, ""Key"": ""Valve|DISC"" } ],
+                ""ScheduledFrequency"": 5, ""ScheduledCalendarUnit"": ""minutes"", ""ScheduledDueDateUTC"": ""2026-01-01T00:00:00Z"" }"));
+            File.WriteAllText(workflowsFile, withWonderware.ToString());
+            try
+            {
+                Form1 form = _program.Open("operator", "secret", 1002);
+                Devices.Write("intouch", "Level=77", "Flow=12.5", "Name=Mixer-A", "Valve=1");
+                _program.OnUi(() =>
+                {
+                    form.CaptureWorkflow();
+                    form.Dispose();
+                });
+
+                Assert.Equal(new[] { "77", "12.5", "Mixer-A", "1" }, Reports("wf4").Single()["ReportData"].Select(d => (string)d["Value"]));
+                var saved = JArray.Parse(File.ReadAllText(Path.Combine(_program.AppPath, "workflows.json")));
+                Assert.True((DateTime)saved.Single()["ScheduledDueDateUTC"] > DateTime.UtcNow);
+            }
+            finally
+            {
+                File.WriteAllText(workflowsFile, workflows);
+            }
+        }
+
+        [Fact]
         public void DefinitionsAreRefreshedTwoHoursAfterTheLastReport()
         {
             Form1 form = _program.Open("operator", "secret", 1001);
