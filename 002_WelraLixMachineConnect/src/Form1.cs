@@ -1056,43 +1056,51 @@ namespace WelraLix.MachineConnect
                     if (!(bigDatareportFiles.Length == 0))
                     {
                         string authenticationTicket = string.Empty;
-                        GetAuthenticationTicket(ref authenticationTicket, true);
-                        dynamic secretobj = JsonConvert.DeserializeObject<dynamic>(BUS.ChemicalLubeSensor.GetUser(txtUsername.Text, authenticationTicket));
+                        string authenticationResult = GetAuthenticationTicket(ref authenticationTicket, true).ToUpper();
 
-
-
-                        foreach (string CHEMreportFile in bigDatareportFiles)
+                        if (authenticationResult == "SUCCESS")
                         {
-                            string CHEMreportContent = string.Empty;
-                            using (StreamReader fileReader = System.IO.File.OpenText(CHEMreportFile))
+                            dynamic secretobj = JsonConvert.DeserializeObject<dynamic>(BUS.ChemicalLubeSensor.GetUser(txtUsername.Text, authenticationTicket));
+
+
+
+                            foreach (string CHEMreportFile in bigDatareportFiles)
                             {
-                                CHEMreportContent = fileReader.ReadToEnd();
-                            }
-
-                            if (!string.IsNullOrEmpty(CHEMreportContent))
-                            {
-
-                                String x = BUS.ChemicalLubeSensor.Post(CHEMreportContent, (string)secretobj.UserApiKeyDetail.UserApiKey.ApiKey);
-                                KinesisResponse response = JsonConvert.DeserializeObject<KinesisResponse>(x);
-
-                                if (response != null && !String.IsNullOrEmpty(response.SequenceNumber))
+                                string CHEMreportContent = string.Empty;
+                                using (StreamReader fileReader = System.IO.File.OpenText(CHEMreportFile))
                                 {
-                                    LogStatusMessage("Successfully submitted " + response.SequenceNumber, Color.Green);
-
-                                    My.Settings.Default.LastWorkflowReportFiledUTC = System.DateTime.UtcNow;
-                                    System.IO.File.Delete(CHEMreportFile);
-
-                                    _downstreamSystem?.SuccessfulUpload();
+                                    CHEMreportContent = fileReader.ReadToEnd();
                                 }
-                                else
+
+                                if (!string.IsNullOrEmpty(CHEMreportContent))
                                 {
-                                    progressArgs.SubmissionOutcome = x.ToUpper();
-                                    break;
+
+                                    String x = BUS.ChemicalLubeSensor.Post(CHEMreportContent, (string)secretobj.UserApiKeyDetail.UserApiKey.ApiKey);
+                                    KinesisResponse response = JsonConvert.DeserializeObject<KinesisResponse>(x);
+
+                                    if (response != null && !String.IsNullOrEmpty(response.SequenceNumber))
+                                    {
+                                        LogStatusMessage("Successfully submitted " + response.SequenceNumber, Color.Green);
+
+                                        My.Settings.Default.LastWorkflowReportFiledUTC = System.DateTime.UtcNow;
+                                        System.IO.File.Delete(CHEMreportFile);
+
+                                        _downstreamSystem?.SuccessfulUpload();
+                                    }
+                                    else
+                                    {
+                                        progressArgs.SubmissionOutcome = x.ToUpper();
+                                        break;
+                                    }
                                 }
+                                System.Threading.Thread.Sleep(1000);
                             }
-                            System.Threading.Thread.Sleep(1000);
+                            LogStatusMessage("Submitted all CHEM workflow reports created.", Color.Black);
                         }
-                        LogStatusMessage("Submitted all CHEM workflow reports created.", Color.Black);
+                        else
+                        {
+                            progressArgs.SubmissionOutcome = Convert.ToString(authenticationResult);
+                        }
 
                     }
                     else
@@ -1567,7 +1575,12 @@ namespace WelraLix.MachineConnect
                 if (files.Count > 0)
                 {
                     string authenticationTicket = string.Empty;
-                    GetAuthenticationTicket(ref authenticationTicket, true);
+                    if (GetAuthenticationTicket(ref authenticationTicket, true).ToUpper() != "SUCCESS")
+                    {
+                        // without a ticket the user can't be looked up; the files wait for the next capture
+                        return;
+                    }
+
                     dynamic secretobj = JsonConvert.DeserializeObject<dynamic>(BUS.ChemicalLubeSensor.GetUser(txtUsername.Text, authenticationTicket));
                     Guid userGuid = (Guid)secretobj.LegacyId;
 

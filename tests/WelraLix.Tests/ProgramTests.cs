@@ -146,12 +146,22 @@ namespace WelraLix.Tests
             {
                 Assert.Contains(ProgramFixture.Log(online), m => m.EndsWith("API is accessible"));
                 Assert.NotNull(online.NotifyIcon1.Icon);
-                online.Dispose();
             });
 
             _program.Api.Stop();
+            string csv = AddCsv("Timestamp,Temp,Viscosity\n2026-12-02 09:00,40.1,70.2\n");
             try
             {
+                // without a ticket a waiting big-data report is kept, and so is a waiting CSV file
+                Directory.CreateDirectory(Path.Combine(_program.AppPath, "bigdatareports"));
+                File.WriteAllText(Path.Combine(_program.AppPath, "bigdatareports", "wf2_1.json"), "{}");
+                _program.OnUi(() =>
+                {
+                    online.bwWorkflowReportSubmission_DoWork(online.bwWorkflowReportSubmission, new DoWorkEventArgs(null));
+                    online.Dispose();
+                });
+                Assert.Single(_program.Files("bigdatareports"));
+
                 Form1 form = _program.Open("operator", "secret", 1001, File.ReadAllText(Path.Combine(_program.ApiData, "workflows.json")));
                 _program.OnUi(() =>
                 {
@@ -162,10 +172,12 @@ namespace WelraLix.Tests
                 });
                 Assert.Single(Reports("wf1"));
                 Assert.Single(Reports("wf3"));
+                Assert.True(File.Exists(Path.Combine(_program.AppPath, "csv-in", csv)));
                 Assert.Contains(Audits(), a => a.Contains("Unable to reach the WelraLix API servers"));
             }
             finally
             {
+                File.Delete(Path.Combine(_program.AppPath, "csv-in", csv));
                 _program.StartApi();
             }
         }
