@@ -1718,7 +1718,7 @@ namespace WelraLix.MachineConnect
                                         System.IO.Directory.CreateDirectory(_appPath + "bigdatareports");
                                     }
 
-                                    string CHEMreportFileName = string.Format("wf{0}_{1}.json", wf.WorkflowId, System.DateTime.UtcNow.Ticks);
+                                    string CHEMreportFileName = string.Format("wf{0}_{1}_{2}.json", wf.WorkflowId, System.DateTime.UtcNow.Ticks, System.Guid.NewGuid().ToString("N"));
                                     LogStatusMessage("file " + CHEMreportFileName, Color.Green);
                                     using (System.IO.StreamWriter fileWriter = System.IO.File.CreateText(_appPath + "bigdatareports" + @"\" + CHEMreportFileName))
                                     {
@@ -1767,7 +1767,7 @@ namespace WelraLix.MachineConnect
                                         }
                                     }
 
-                                    string fileName = string.Format("wf{0}_{1}.json", wf.WorkflowId, System.DateTime.UtcNow.Ticks);
+                                    string fileName = string.Format("wf{0}_{1}_{2}.json", wf.WorkflowId, System.DateTime.UtcNow.Ticks, System.Guid.NewGuid().ToString("N"));
                                     if (!System.IO.Directory.Exists(_appPath + "reports"))
                                     {
                                         System.IO.Directory.CreateDirectory(_appPath + "reports");
@@ -2164,7 +2164,7 @@ namespace WelraLix.MachineConnect
 
             if (_writeToDisk)
             {
-                string fileName = "audit_" + System.DateTime.UtcNow.Ticks.ToString() + ".json";
+                string fileName = "audit_" + System.DateTime.UtcNow.Ticks.ToString() + "_" + System.Guid.NewGuid().ToString("N") + ".json";
                 if (!System.IO.Directory.Exists(_appPath + "audits"))
                 {
                     System.IO.Directory.CreateDirectory(_appPath + "audits");
