@@ -613,7 +613,7 @@ namespace WelraLix.MachineConnect
                                         WriteAuditEntry("Unable to reach the WelraLix API servers.  Connection failed.");
                                     }
 
-                                    break;
+                                    return false;
                                 }
 
                             case WebExceptionStatus.ProtocolError:
@@ -646,7 +646,7 @@ namespace WelraLix.MachineConnect
                                         WriteAuditEntry("Unable to reach the WelraLix API servers.  Connection failed.");
                                     }
 
-                                    break;
+                                    return false;
                                 }
 
                             default:
@@ -654,7 +654,7 @@ namespace WelraLix.MachineConnect
                                     _healthLog.ErrorCount += 1;
                                     LogStatusMessage("Unable to connect the Machine Connect application to the WelraLix API.  The following WebException was raised:  " + webex.ToString(), Color.Red);
                                     WriteAuditEntry("WebException raised: " + webex.ToString());
-                                    break;
+                                    return false;
                                 }
                         }
                     }
@@ -663,6 +663,7 @@ namespace WelraLix.MachineConnect
                         _healthLog.ErrorCount += 1;
                         LogStatusMessage("Unable to connect the Machine Connect application to the WelraLix API.  The following Exception was raised:  " + ex.ToString(), Color.Red);
                         WriteAuditEntry("Exception raised: " + ex.ToString());
+                        return false;
                     }
                 }
                 else
@@ -1555,7 +1556,7 @@ namespace WelraLix.MachineConnect
 
             string csvFilePath = Convert.ToString(wf.InterfaceParameters["FILES_PATH"]);
 
-            DateTime lastMaxReportDate = System.DateTime.Now.AddMinutes(15);
+            DateTime lastMaxReportDate = System.DateTime.UtcNow.AddMinutes(15);
 
 
             String htmlBody = "<!DOCTYPE html><html><head><style>table{font-family: arial, sans-serif;border-collapse: collapse;width: 100%;}td,th{border: 1px solid #dddddd;text-align: left;padding: 8px;}tr:nth-child(even) {background-color: #dddddd;}</style></head><body><p>Looking for any CSV files at " + (csvFilePath) + "</p>";
@@ -2287,7 +2288,9 @@ namespace WelraLix.MachineConnect
                 tmrResetAndSendHealthLog.Start();
             }
 
+            System.Drawing.Icon previousIcon = NotifyIcon1.Icon;
             NotifyIcon1.Icon = new System.Drawing.Icon(Application.StartupPath + (_apiIsAccessible ? @"\uc.ico" : @"\uc_no_conn.ico"));
+            previousIcon?.Dispose();
             tmrCheckApiAccess.Interval = LegacyTypeConverter.ToInt32(_apiIsAccessible ? 60000 : 5000);
             tmrCheckApiAccess.Start();
         }
