@@ -30,11 +30,14 @@ namespace WelraLix.MachineConnect
             // Convert the plaintext string to a byte array. 
             var plaintextBytes = Encoding.Unicode.GetBytes(plaintext);
             var ms = new MemoryStream();
-            var encStream = new CryptoStream(ms, _tripleDes.CreateEncryptor(), CryptoStreamMode.Write);
-            // Write the encrypted byte array to the crypto stream and flush it.
-            encStream.Write(plaintextBytes, 0, plaintextBytes.Length);
-            encStream.FlushFinalBlock();
-            return Convert.ToBase64String(ms.ToArray());
+            using (var encryptor = _tripleDes.CreateEncryptor())
+            using (var encStream = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
+            {
+                // Write the encrypted byte array to the crypto stream and flush it.
+                encStream.Write(plaintextBytes, 0, plaintextBytes.Length);
+                encStream.FlushFinalBlock();
+                return Convert.ToBase64String(ms.ToArray());
+            }
         }
 
         internal string DecryptData(string encryptedtext)
@@ -42,11 +45,14 @@ namespace WelraLix.MachineConnect
             // Convert the encrypted text string to a byte array. 
             var encryptedBytes = Convert.FromBase64String(encryptedtext);
             var ms = new MemoryStream();
-            var decStream = new CryptoStream(ms, _tripleDes.CreateDecryptor(), CryptoStreamMode.Write);
-            // Write the decrypted byte array to the crypto stream and flush it.
-            decStream.Write(encryptedBytes, 0, encryptedBytes.Length);
-            decStream.FlushFinalBlock();
-            return Encoding.Unicode.GetString(ms.ToArray());
+            using (var decryptor = _tripleDes.CreateDecryptor())
+            using (var decStream = new CryptoStream(ms, decryptor, CryptoStreamMode.Write))
+            {
+                // Write the decrypted byte array to the crypto stream and flush it.
+                decStream.Write(encryptedBytes, 0, encryptedBytes.Length);
+                decStream.FlushFinalBlock();
+                return Encoding.Unicode.GetString(ms.ToArray());
+            }
         }
     }
 
