@@ -142,7 +142,7 @@ namespace WelraLix.MachineConnect.BUS
                 msg.Body = bodyBuilder.ToMessageBody();
 
                 var unsubscribeEmail = "reply@sensorhub-mail.example";
-                msg.Body.Headers.Add(HeaderId.ListUnsubscribe, "<mailto:" + unsubscribeEmail + "?subject=unsubscribe&body=unsubscribe>");
+                msg.Headers.Add(HeaderId.ListUnsubscribe, "<mailto:" + unsubscribeEmail + "?subject=unsubscribe&body=unsubscribe>");
 
                 var outStream = new MemoryStream();
                 msg.WriteTo(outStream);

@@ -31,16 +31,24 @@ namespace WelraLix.MachineConnect.BUS
             // registered on the machine.
             var ifixAccess = (iFIXAccessCls)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("6F758241-65F0-4CFB-A64C-BAC2808BEE8B")));
 
-            //Use interop to determine if instance of ifix is running
-            if (ifixAccess.isifixrunning())
+            try
             {
-                short platform = 0; //Both the frontend of the iFIX system and the local machine executing the code
-                var iFixErrorMessageLocation = "";
+                //Use interop to determine if instance of ifix is running
+                if (ifixAccess.isifixrunning())
+                {
+                    short platform = 0; //Both the frontend of the iFIX system and the local machine executing the code
+                    var iFixErrorMessageLocation = "";
 
-                // The arguments are passed by reference, so the call may write back into these
-                // locals. The float is turned into text with the current culture.
-                return System.Convert.ToString(ifixAccess.ReadIfixTagFloat(ref nodeName, ref tagName,
-                    ref fieldName, ref platform, ref iFixErrorMessageLocation));
+                    // The arguments are passed by reference, so the call may write back into these
+                    // locals. The float is turned into text with the current culture.
+                    return System.Convert.ToString(ifixAccess.ReadIfixTagFloat(ref nodeName, ref tagName,
+                        ref fieldName, ref platform, ref iFixErrorMessageLocation));
+                }
+            }
+            finally
+            {
+                // Each read releases the COM object it created.
+                Marshal.ReleaseComObject(ifixAccess);
             }
 
             return null;

@@ -33,7 +33,7 @@ namespace WelraLix.MachineConnect.BUS
             {
                 cmd.Connection = _dbConn;
                 cmd.CommandType = CommandType.Text;
-                cmd.CommandText = "select value, quality from ihrawdata where samplingmode = CURRENTVALUE and tagname = @tagName";
+                cmd.CommandText = "select value, quality from ihrawdata where samplingmode = CURRENTVALUE and tagname = ?";
                 cmd.Parameters.AddWithValue("@tagName", key);
 
                 using (OleDbDataAdapter adapter = new OleDbDataAdapter(cmd))
